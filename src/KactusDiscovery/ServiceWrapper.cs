@@ -1,0 +1,29 @@
+using System.ServiceModel;
+
+namespace KactusDiscovery
+{
+    /// <summary>
+    /// Crea el canal de WCF hacia un servicio del servidor de aplicaciones Kactus
+    /// </summary>
+    /// <typeparam name="T">Contrato del servicio</typeparam>
+    public class ServiceWrapper<T>
+    {
+        /// <summary>
+        /// Canal de comunicación con el servicio
+        /// </summary>
+        public T Channel { get; private set; }
+
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        /// <param name="valueA">Dirección del servidor de aplicaciones (host:puerto)</param>
+        /// <param name="valueB">Nombre del servicio en el servidor</param>
+        public ServiceWrapper(string valueA, string valueB)
+        {
+            ChannelFactory<T> fabrica = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
+                new EndpointAddress("net.tcp://" + valueA + "/" + valueB));
+            SerializadorTiposConocidos.Aplicar(fabrica.Endpoint.Contract);
+            Channel = fabrica.CreateChannel();
+        }
+    }
+}

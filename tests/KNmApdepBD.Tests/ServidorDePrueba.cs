@@ -1,0 +1,62 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using KNmApdepBD;
+using KNmApdepWCF;
+
+namespace KNmApdepBD.Tests
+{
+    /// <summary>
+    /// El stand-in del servidor de aplicaciones en el proceso de pruebas, en un puerto libre y una carpeta nueva
+    /// </summary>
+    public class ServidorDePrueba : IDisposable
+    {
+        public readonly string Carpeta = Path.Combine(Path.GetTempPath(), "KNmApdep" + Guid.NewGuid().ToString("N"));
+        public readonly int Puerto;
+        ServidorKNmApdep servidor;
+
+        public ServidorDePrueba()
+        {
+            TcpListener libre = new TcpListener(IPAddress.Loopback, 0);
+            libre.Start();
+            Puerto = ((IPEndPoint)libre.LocalEndpoint).Port;
+            libre.Stop();
+            servidor = ServidorKNmApdep.Iniciar(Puerto, Carpeta);
+        }
+
+        /// <summary>
+        /// Crea KNmApdep como el cliente Delphi y entra con el usuario
+        /// </summary>
+        public KNmApdep Conectar(string usuario, out int estado, out object salida, out string error)
+        {
+            KNmApdep puente = new KNmApdep();
+            puente.Set_Appserver("127.0.0.1:" + Puerto, "KNmApdepWCF");
+            estado = puente.ProgramLogin(new object[] { usuario, "clave" }, out salida, out error);
+            return puente;
+        }
+
+        public KNmApdep Conectar()
+        {
+            int estado;
+            object salida;
+            string error;
+            return Conectar("ana", out estado, out salida, out error);
+        }
+
+        /// <summary>
+        /// Detiene el servidor y lo vuelve a iniciar: las sesiones abiertas se pierden
+        /// </summary>
+        public void Reiniciar()
+        {
+            servidor.Abort();
+            servidor = ServidorKNmApdep.Iniciar(Puerto, Carpeta);
+        }
+
+        public void Dispose()
+        {
+            servidor.Abort();
+            Directory.Delete(Carpeta, true);
+        }
+    }
+}
