@@ -9,6 +9,7 @@ namespace KNmApdepBD.Tests
     /// <summary>
     /// Cada trabajo de KNmApdep, por el puente, contra el stand-in del servidor de aplicaciones
     /// </summary>
+    [Collection("Servidor")]
     public class KNmApdepTests : IClassFixture<ServidorDePrueba>
     {
         readonly ServidorDePrueba servidor;
@@ -196,9 +197,8 @@ namespace KNmApdepBD.Tests
                     ((IAppServer)puente).AS_GetRecords("no_existe", -1, out leidas, 0, "", ref parametros, ref propietario));
                 Assert.Contains("no such table", error.Message);
             }
-            using (KNmApdep puente = new KNmApdep())
+            using (KNmApdep puente = servidor.Nuevo())
             {
-                puente.Set_Appserver("127.0.0.1:" + servidor.Puerto, "KNmApdepWCF");
                 Assert.Contains("no ha sido iniciada", Assert.Throws<COMException>(() => puente.BuscarFechaServidor()).Message);
             }
         }

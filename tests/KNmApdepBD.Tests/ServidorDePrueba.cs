@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using KNmApdepBD;
 using KNmApdepWCF;
 
@@ -26,12 +27,23 @@ namespace KNmApdepBD.Tests
         }
 
         /// <summary>
+        /// Crea KNmApdep como el cliente Delphi, sin entrar. El listener net.tcp de Mono puede perder una conexión
+        /// que llega mientras se cierra otra sesión (la llamada espera entonces para siempre): se deja terminar ese cierre
+        /// </summary>
+        public KNmApdep Nuevo()
+        {
+            Thread.Sleep(200);
+            KNmApdep puente = new KNmApdep();
+            puente.Set_Appserver("127.0.0.1:" + Puerto, "KNmApdepWCF");
+            return puente;
+        }
+
+        /// <summary>
         /// Crea KNmApdep como el cliente Delphi y entra con el usuario
         /// </summary>
         public KNmApdep Conectar(string usuario, out int estado, out object salida, out string error)
         {
-            KNmApdep puente = new KNmApdep();
-            puente.Set_Appserver("127.0.0.1:" + Puerto, "KNmApdepWCF");
+            KNmApdep puente = Nuevo();
             estado = puente.ProgramLogin(new object[] { usuario, "clave" }, out salida, out error);
             return puente;
         }
@@ -45,17 +57,18 @@ namespace KNmApdepBD.Tests
         }
 
         /// <summary>
-        /// Detiene el servidor y lo vuelve a iniciar: las sesiones abiertas se pierden
+        /// Detiene el servidor y lo vuelve a iniciar: las sesiones abiertas se pierden. Se cierra en lugar de Abort,
+        /// que en Mono deja el hilo de aceptación del listener esperando para siempre
         /// </summary>
         public void Reiniciar()
         {
-            servidor.Abort();
+            servidor.Close();
             servidor = ServidorKNmApdep.Iniciar(Puerto, Carpeta);
         }
 
         public void Dispose()
         {
-            servidor.Abort();
+            servidor.Close();
             Directory.Delete(Carpeta, true);
         }
     }

@@ -6,6 +6,7 @@ namespace KNmApdepBD.Tests
     /// <summary>
     /// Sesiones perdidas al reiniciar el servidor de aplicaciones entre dos llamadas
     /// </summary>
+    [Collection("Servidor")]
     public class SesionPerdidaTests
     {
         [Fact]
