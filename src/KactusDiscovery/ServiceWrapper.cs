@@ -14,13 +14,14 @@ namespace KactusDiscovery
         public T Channel { get; private set; }
 
         /// <summary>
-        /// Constructor
+        /// Constructor. El canal usa la seguridad de transporte de Windows (cifra, firma y autentica
+        /// a ambos extremos); el WCF de Mono la acepta pero no la aplica en net.tcp
         /// </summary>
         /// <param name="valueA">Dirección del servidor de aplicaciones (host:puerto)</param>
         /// <param name="valueB">Nombre del servicio en el servidor</param>
         public ServiceWrapper(string valueA, string valueB)
         {
-            ChannelFactory<T> fabrica = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
+            ChannelFactory<T> fabrica = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.Transport),
                 new EndpointAddress("net.tcp://" + valueA + "/" + valueB));
             SerializadorTiposConocidos.Aplicar(fabrica.Endpoint.Contract);
             Channel = fabrica.CreateChannel();

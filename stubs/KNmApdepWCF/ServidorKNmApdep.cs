@@ -36,7 +36,7 @@ namespace KNmApdepWCF
             servidor.Description.Behaviors.Find<ServiceDebugBehavior>().IncludeExceptionDetailInFaults = true;
             // Mono deja de aceptar conexiones con más sesiones abiertas que el mínimo de ambos límites (10 por omisión)
             servidor.Description.Behaviors.Add(new ServiceThrottlingBehavior { MaxConcurrentSessions = 1000, MaxConcurrentCalls = 1000 });
-            ServiceEndpoint punto = servidor.AddServiceEndpoint(typeof(IKNmApdepWCF), new NetTcpBinding(SecurityMode.None),
+            ServiceEndpoint punto = servidor.AddServiceEndpoint(typeof(IKNmApdepWCF), new NetTcpBinding(SecurityMode.Transport),
                 "net.tcp://127.0.0.1:" + puerto + "/KNmApdepWCF");
             SerializadorTiposConocidos.Aplicar(punto.Contract);
             servidor.Open();
