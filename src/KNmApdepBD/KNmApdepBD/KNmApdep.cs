@@ -282,10 +282,9 @@ namespace KNmApdepBD
             try
             {
                 g_data_in = p_data_in;
-                object[] data = (object[])p_data_in;
                 object[] aux_data;
 
-                int status = com.ProgramLogin(data, out aux_data, out p_txtError);
+                int status = com.ProgramLogin((object[])p_data_in, out aux_data, out p_txtError);
                 p_data_out = aux_data;
                 return status;
             }
@@ -413,9 +412,8 @@ namespace KNmApdepBD
         {
             try
             {
-                object[] vg_pArrprog = (object[])pArrPrograma;
                 object[] aux_dataout;
-                com.BuscarPathProgramaArreglo(vg_pArrprog, pStParams, pStTipUsua, pStCodUsua, out aux_dataout);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out aux_dataout);
                 pDataOUT = aux_dataout;
             }
             catch (FaultException ex)
@@ -446,9 +444,7 @@ namespace KNmApdepBD
         {
             try
             {
-                object[] pNominaDepor = (object[])pDataIN;
-                int bandera = com.GenerarRMT(pNominaDepor);
-                return bandera;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -476,8 +472,7 @@ namespace KNmApdepBD
         {
             try
             {
-                object[] pNominaDepor = (object[])pDataIN;
-                com.AsignaEmpresa(pNominaDepor);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -506,14 +501,10 @@ namespace KNmApdepBD
         /// <returns></returns>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
-            object[] pNominaDepor;
-            int bandera;
-
             object[] data_out;
             try
             {
-                pNominaDepor = (object[])pDataIN;
-                bandera = com.EjecutarSQL(pNominaDepor, out data_out, out pStError);
+                int bandera = com.EjecutarSQL((object[])pDataIN, out data_out, out pStError);
                 pDataOUT = data_out;
                 return bandera;
             }
@@ -525,8 +516,7 @@ namespace KNmApdepBD
             {
                 InicializaServer();
 
-                object[] pNominaDepor1 = (object[])pDataIN;
-                int bandera1 = com.EjecutarSQL(pNominaDepor1, out data_out, out pStError);
+                int bandera1 = com.EjecutarSQL((object[])pDataIN, out data_out, out pStError);
                 pDataOUT = data_out;
                 return bandera1;
             }
@@ -534,8 +524,7 @@ namespace KNmApdepBD
             {
                 InicializaServer();
 
-                object[] pNominaDepor1 = (object[])pDataIN;
-                int bandera1 = com.EjecutarSQL(pNominaDepor1, out data_out, out pStError);
+                int bandera1 = com.EjecutarSQL((object[])pDataIN, out data_out, out pStError);
                 pDataOUT = data_out;
                 return bandera1;
             }
@@ -555,13 +544,11 @@ namespace KNmApdepBD
         /// <returns></returns>
         public int ExecRemoteFunction(string FunctionName, object pDataIn, out object pDataOut, out string pStError)
         {
-            object[] aux_datain;
             object[] aux_dataout;
 
             try
             {
-                aux_datain = (object[])pDataIn;
-                int bandera = com.ExecRemoteFunction(FunctionName, aux_datain, out aux_dataout, out pStError);
+                int bandera = com.ExecRemoteFunction(FunctionName, (object[])pDataIn, out aux_dataout, out pStError);
                 pDataOut = aux_dataout;
 
                 return bandera;
