@@ -17,12 +17,12 @@ namespace KactusDiscovery
         /// Constructor. El canal usa la seguridad de transporte de Windows (cifra, firma y autentica
         /// a ambos extremos); el WCF de Mono la acepta pero no la aplica en net.tcp
         /// </summary>
-        /// <param name="valueA">Dirección del servidor de aplicaciones (host:puerto)</param>
-        /// <param name="valueB">Nombre del servicio en el servidor</param>
-        public ServiceWrapper(string valueA, string valueB)
+        /// <param name="direccion">Dirección del servidor de aplicaciones (host:puerto)</param>
+        /// <param name="servicio">Nombre del servicio en el servidor</param>
+        public ServiceWrapper(string direccion, string servicio)
         {
             ChannelFactory<T> fabrica = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.Transport),
-                new EndpointAddress("net.tcp://" + valueA + "/" + valueB));
+                new EndpointAddress("net.tcp://" + direccion + "/" + servicio));
             SerializadorTiposConocidos.Aplicar(fabrica.Endpoint.Contract);
             Channel = fabrica.CreateChannel();
         }
