@@ -516,17 +516,17 @@ namespace KNmApdepBD
             {
                 InicializaServer();
 
-                int bandera1 = com.EjecutarSQL((object[])pDataIN, out data_out, out pStError);
+                int bandera = com.EjecutarSQL((object[])pDataIN, out data_out, out pStError);
                 pDataOUT = data_out;
-                return bandera1;
+                return bandera;
             }
             catch (System.TimeoutException)
             {
                 InicializaServer();
 
-                int bandera1 = com.EjecutarSQL((object[])pDataIN, out data_out, out pStError);
+                int bandera = com.EjecutarSQL((object[])pDataIN, out data_out, out pStError);
                 pDataOUT = data_out;
-                return bandera1;
+                return bandera;
             }
             catch (Exception ex)
             {
